@@ -4,7 +4,6 @@ using System.IO;
 using System.Net;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using Android.Util;
 using RadioApp.Forms.Portable;
 
 namespace AndroidSharedRadioLibrary {

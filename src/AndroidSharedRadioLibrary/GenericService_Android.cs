@@ -46,6 +46,9 @@ namespace AndroidSharedRadioLibrary {
 
         public void InitializeGA() {
             getTracker();
+            // Registered once, however often InitializeGA runs.
+            AppDomain.CurrentDomain.UnhandledException -= HandleExceptions;
+            AppDomain.CurrentDomain.UnhandledException += HandleExceptions;
         }
 
         public bool IsNetworkAvailable() {

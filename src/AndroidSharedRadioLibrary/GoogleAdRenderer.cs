@@ -2,11 +2,12 @@ using System;
 using Android.Gms.Ads;
 using Android.Views;
 using Android.Widget;
-using Java.Lang;
 using RadioApp.Forms.Portable;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Android.Gms.Analytics;
+
+[assembly: ExportRenderer(typeof(BannerAdControl), typeof(AndroidSharedRadioLibrary.BannerAdRenderer))]
 
 namespace AndroidSharedRadioLibrary {
     /// <summary>

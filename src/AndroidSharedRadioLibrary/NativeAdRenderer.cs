@@ -3,6 +3,7 @@ using RadioApp.Forms.Portable;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(NativeAdControl), typeof(AndroidSharedRadioLibrary.NativeAdRenderer))]
 
 namespace AndroidSharedRadioLibrary {
     public class NativeAdRenderer : ViewRenderer<NativeAdControl, NativeExpressAdView> {
@@ -45,9 +46,7 @@ namespace AndroidSharedRadioLibrary {
             public override void OnAdFailedToLoad(int errorCode) {
                 base.OnAdFailedToLoad(errorCode);
 
-                // Reuses the interstitial message text, so in reports these failures look like
-                // interstitial failures.
-                RadioApp.Forms.Portable.RadioApp.GenericService.ReportException("Failed load intersterial add code:" + errorCode);
+                RadioApp.Forms.Portable.RadioApp.GenericService.ReportException("Failed load native add code:" + errorCode);
             }
 
             public override void OnAdLoaded() {

@@ -8,11 +8,8 @@ using Xamarin.Forms.Platform.Android;
 namespace SharedRadioLibrary.Droid
 {
 	using Android.Content;
-	using Android.Graphics;
-	using Android.Support.V4.Widget;
 	using Xamarin.Forms;
 	using Xamarin.Forms.Platform.Android;
-	using Android.Content.Res;
     using Android.OS;
 
 

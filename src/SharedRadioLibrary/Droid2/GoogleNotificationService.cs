@@ -4,10 +4,6 @@ using Android.Content;
 using RadioApp.Forms.Portable;
 using WindowsAzure.Messaging;
 using Android.Support.V4.App;
-using Android.Support.V4.Content;
-using Android.Support.V4.Graphics.Drawable;
-using Android.Graphics;
-using Android.Util;
 using System.Collections.Generic;
 using System.Text;
 using SharedRadioLibrary.Droid;
@@ -79,9 +75,7 @@ namespace SharedRadioLibrary.Droid2 {
                 }
             }
 
-            // Reads intent.Extras without the null check used above, so a null intent or extras
-            // throws here.
-            string messageText = intent.Extras.GetString("message");
+            string messageText = intent?.Extras?.GetString("message");
             if (!string.IsNullOrEmpty(messageText)) {
                 // Notifications are shown only on SDK levels above 13.
                 if ((int)Android.OS.Build.VERSION.SdkInt > 13) {

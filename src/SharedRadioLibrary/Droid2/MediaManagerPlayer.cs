@@ -115,20 +115,9 @@ namespace SharedRadioLibrary.Droid2
             // A URL without an "http" prefix is given the Video type and any http or https URL the
             // Other type.
             if (!item.Url.StartsWith("http")) mediaFileType = MediaFileType.Video;
-            // Each non-null Play call adds one more handler, and none is ever removed, so after
-            // several plays a single Playing status sends the started message once per handler.
-            mediaManager.StatusChanged += (sender, e) => {
-                
-                if (e.Status == MediaPlayerStatus.Playing)
-                {
-                    IsPrepared = true;
-                    // The message goes out on the main thread because subscribers may update the
-                    // UI.
-                    Device.BeginInvokeOnMainThread(() =>
-                     MessagingCenter.Send<IMediaPlayer>(RadioApp.Forms.Portable.RadioApp.MediaPlayer,
-                                               AppMessages.MESSAGE_PLAYER_STARTED));
-                }
-            };
+            // Removed first, so repeated plays keep one handler.
+            mediaManager.StatusChanged -= OnStatusChanged;
+            mediaManager.StatusChanged += OnStatusChanged;
             IMediaFileMetadata metadata = new MediaFileMetadata()
             {
                 Title = item.Title,
@@ -149,6 +138,19 @@ namespace SharedRadioLibrary.Droid2
           Device.BeginInvokeOnMainThread(async () => await mediaManager.Play(currentMedia));
 
             isInitialized = true;
+        }
+
+        void OnStatusChanged(object sender, StatusChangedEventArgs e)
+        {
+            if (e.Status == MediaPlayerStatus.Playing)
+            {
+                IsPrepared = true;
+                // The message goes out on the main thread because subscribers may update the
+                // UI.
+                Device.BeginInvokeOnMainThread(() =>
+                 MessagingCenter.Send<IMediaPlayer>(RadioApp.Forms.Portable.RadioApp.MediaPlayer,
+                                           AppMessages.MESSAGE_PLAYER_STARTED));
+            }
         }
 
         public async Task Resume()
