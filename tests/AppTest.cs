@@ -69,7 +69,7 @@ namespace Tests
 
         public string Url(string path) => "http://127.0.0.1:" + port + path;
 
-        public static int FreePort()
+        static int FreePort()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();

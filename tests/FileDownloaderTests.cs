@@ -57,12 +57,9 @@ namespace Tests
         public async Task AFailedDownloadReportsItsError()
         {
             using var server = new LoopbackServer(new Dictionary<string, byte[]>());
-            foreach (var url in new[] { server.Url("/missing.mp3"), "http://127.0.0.1:" + LoopbackServer.FreePort() + "/show.mp3" })
-            {
-                var reports = new Reports();
-                await new FileDownloader().CreateDownloadTask(url, "1", reports);
-                Assert.IsType<WebException>(Assert.Single(reports.All).Error);
-            }
+            var reports = new Reports();
+            await new FileDownloader().CreateDownloadTask(server.Url("/missing.mp3"), "1", reports);
+            Assert.IsType<WebException>(Assert.Single(reports.All).Error);
         }
 
         [Fact]

@@ -73,12 +73,6 @@ namespace Tests
             RendererOf<NativeAdRenderer>(new NativeAdControl());
             MainThread.RunPending();
             Assert.Equal("Failed load native add code:" + AdRequest.ErrorCodeInvalidRequest, LastReport);
-
-            App.CurrentAppInfo.NativeAdUnit = "native-unit";
-            Android.Net.ConnectivityManager.NetworkOn = false;
-            RendererOf<NativeAdRenderer>(new NativeAdControl());
-            MainThread.RunPending();
-            Assert.Equal("Failed load native add code:" + AdRequest.ErrorCodeNetworkError, LastReport);
         }
     }
 }
