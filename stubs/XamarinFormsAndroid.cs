@@ -25,6 +25,9 @@ namespace Xamarin.Forms
         public static void Init(global::Android.App.Activity activity)
         {
             Context = activity;
+            // Android loads every assembly of the app at its start.
+            foreach (var dll in Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
+                try { Assembly.LoadFrom(dll); } catch (BadImageFormatException) { }
             Device.PlatformServices = new Platform.Android.AndroidPlatformServices();
             Internals.Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
         }
@@ -66,13 +69,7 @@ namespace Xamarin.Forms.Platform.Android
         public OSAppTheme RequestedTheme => OSAppTheme.Unspecified;
         public string RuntimePlatform => Device.Android;
         public void BeginInvokeOnMainThread(Action action) => MainThread.Post(action);
-        // Android loads every assembly of the app at its start.
-        public Assembly[] GetAssemblies()
-        {
-            foreach (var dll in Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
-                try { Assembly.LoadFrom(dll); } catch (BadImageFormatException) { }
-            return AppDomain.CurrentDomain.GetAssemblies();
-        }
+        public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
         public Ticker CreateTicker() => throw new NotSupportedException();
         public string GetHash(string input) => throw new NotSupportedException();
         public string GetMD5Hash(string input) => throw new NotSupportedException();
