@@ -51,6 +51,7 @@ namespace Tests
 
             Assert.Equal(2, reports.All.Count);
             Assert.Equal((false, true), (reports.All[0].IsCanceled, reports.All[1].IsCanceled));
+            Assert.DoesNotContain(downloader.GetDownloadedItems(), i => i.ID == 7);
         }
 
         [Fact]

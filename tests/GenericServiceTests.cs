@@ -11,6 +11,7 @@ using AuditApp.Android;
 using HockeyApp.Android.Metrics;
 using Java.Util;
 using RadioApp.Forms.Portable;
+using SQLite;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
 using App = RadioApp.Forms.Portable.RadioApp;
@@ -116,6 +117,23 @@ namespace Tests
                 Assert.NotEmpty(conn.GetConnection().GetTableInfo(table));
             await conn.InsertOrReplaceAsync(new MediaItem { ID = 5, Title = "Show" });
             Assert.Equal("Show", (await conn.GetAsync<MediaItem>(5)).Title);
+        }
+
+        [Fact]
+        public async Task ALockedDatabaseKeepsItsRowsAndACorruptOneStartsFresh()
+        {
+            var conn = await App.GenericService.GetConnection();
+            await conn.InsertOrReplaceAsync(new MediaItem { ID = 6, Title = "Kept" });
+            using (var other = new SQLiteConnection(conn.DatabasePath)) {
+                other.Execute("BEGIN EXCLUSIVE");
+                await App.GenericService.GetConnection();
+            }
+            using (var check = new SQLiteConnection(conn.DatabasePath))
+                Assert.Equal("Kept", check.Get<MediaItem>(6).Title);
+
+            File.WriteAllText(conn.DatabasePath, "not a database, not a database, not a database");
+            await App.GenericService.GetConnection();
+            Assert.NotEmpty((await App.GenericService.GetConnection()).GetConnection().GetTableInfo("MediaItem"));
         }
 
         [Fact]

@@ -39,19 +39,20 @@ namespace AndroidSharedRadioLibrary {
             this.canceled = false;
             int receivedBytes = 0;
             var localFilename = (string) null;
+            var partial = false;
             try {
                 int totalBytes = 0;
 
                 // The name is "fid_" + fileId + "_" + the URL's extension, which keeps its dot: id
                 // 42 with "x.mp3" gives "fid_42_.mp3", which GetDownloadedItems parses back to 42.
                 localFilename = Path.Combine(localDir, string.Format(filePrefix + "{0}_{1}", fileId, Path.GetExtension(urlToDownload)));
-                var client = new WebClient();
+                using var client = new WebClient();
                 using (Stream stream = await client.OpenReadTaskAsync(urlToDownload)) {
-                    using (var outStream = System.IO.File.OpenWrite(localFilename)) {
+                    using (var outStream = System.IO.File.Create(localFilename)) {
+                        partial = true;
                         byte[] buffer = new byte[4096];
-                        // Throws if the response has no Content-Length; the catch below then
-                        // reports the exception instead of progress.
-                        totalBytes = int.Parse((string)client.ResponseHeaders[HttpResponseHeader.ContentLength]);
+                        // Without a Content-Length the total stays 0.
+                        int.TryParse((string)client.ResponseHeaders[HttpResponseHeader.ContentLength], out totalBytes);
                         while (true) {
                             // Cancellation is checked only between 4096-byte reads, so a pending
                             // read finishes before the cancel event is sent.
@@ -67,6 +68,7 @@ namespace AndroidSharedRadioLibrary {
                             // write adds nothing.
                             outStream.Write(buffer, 0, bytesRead);
                             if (bytesRead == 0) {
+                                partial = false;
                                 await Task.Yield();
                                 break;
                             }
@@ -85,8 +87,11 @@ namespace AndroidSharedRadioLibrary {
                     progessReporter.Report(ev);
                 }
             }
-            // The path is returned even after a cancel or an error, so a partial file may exist
-            // there.
+            // The path is returned even after a cancel or an error, once the partial file there
+            // is deleted.
+            if (partial) {
+                System.IO.File.Delete(localFilename);
+            }
             return localFilename;
         }
 

@@ -187,9 +187,9 @@ namespace AndroidSharedRadioLibrary {
 
         #region Database
         /// <summary>
-        /// Opens App_DB.db3 in the app folder and creates any table that is missing. If setup
-        /// throws, the file is deleted so the next call starts fresh, but the connection is still
-        /// returned.
+        /// Opens App_DB.db3 in the app folder and creates any table that is missing. If SQLite
+        /// finds the file corrupt or no database, the connection is closed and the file deleted so
+        /// the next call starts fresh, but the connection is still returned.
         /// </summary>
         public async Task<SQLite.SQLiteAsyncConnection> GetConnection() {
             SQLite.SQLiteAsyncConnection conn = null;
@@ -223,8 +223,11 @@ namespace AndroidSharedRadioLibrary {
             } catch (Exception ex) {
                 ReportException(ex);
                 try {
-                    if (File.Exists(path))
+                    var result = (ex as SQLite.SQLiteException)?.Result;
+                    if (File.Exists(path) && (result == SQLite.SQLite3.Result.Corrupt || result == SQLite.SQLite3.Result.NonDBFile)) {
+                        await conn.CloseAsync();
                         File.Delete(path);
+                    }
                 } catch (Exception e) {
 
                     ReportException(e);
