@@ -38,7 +38,7 @@ namespace AndroidSharedRadioLibrary {
             // this instance.
             this.canceled = false;
             int receivedBytes = 0;
-            var localFilename = (string) null;
+            string localFilename = null;
             var partial = false;
             try {
                 int totalBytes = 0;
@@ -52,7 +52,7 @@ namespace AndroidSharedRadioLibrary {
                         partial = true;
                         byte[] buffer = new byte[4096];
                         // Without a Content-Length the total stays 0.
-                        int.TryParse((string)client.ResponseHeaders[HttpResponseHeader.ContentLength], out totalBytes);
+                        int.TryParse(client.ResponseHeaders[HttpResponseHeader.ContentLength], out totalBytes);
                         while (true) {
                             // Cancellation is checked only between 4096-byte reads, so a pending
                             // read finishes before the cancel event is sent.
@@ -122,10 +122,10 @@ namespace AndroidSharedRadioLibrary {
             float size = 0;
             try {
                 string[] fileEntries = Directory.GetFiles(localDir, "*", SearchOption.AllDirectories);
-                foreach (string list in fileEntries) {
+                foreach (string entry in fileEntries) {
                     // GetFiles returns full paths, and Combine with a rooted second argument keeps
                     // that path unchanged.
-                    size = size + (float)(new FileInfo(Path.Combine(localDir, list)).Length);
+                    size = size + new FileInfo(Path.Combine(localDir, entry)).Length;
                 }
             } catch (Exception ex) {
                 RadioApp.Forms.Portable.RadioApp.GenericService.ReportException(ex);
@@ -181,9 +181,9 @@ namespace AndroidSharedRadioLibrary {
 
             try {
                 string[] fileEntries = Directory.GetFiles(localDir, "*", SearchOption.AllDirectories);
-                foreach (string list in fileEntries)
+                foreach (string entry in fileEntries)
                 {
-                    System.IO.File.Delete(Path.Combine(localDir, list));
+                    System.IO.File.Delete(Path.Combine(localDir, entry));
                 }
                 return true;
             } catch (Exception ex) {
@@ -197,12 +197,12 @@ namespace AndroidSharedRadioLibrary {
             var list = new List<MediaItem>();
             try {
                 string[] fileEntries = Directory.GetFiles(localDir, filePrefix + "*.*", SearchOption.AllDirectories);
-                foreach (string list1 in fileEntries) {
+                foreach (string entry in fileEntries) {
 
                     // Splits at the first dot, so "fid_42_.mp3" gives "fid_42_" as the first
                     // token.
-                    var tokens = Path.GetFileName(list1).Split('.');
-                    var fileName = Path.Combine(localDir, list1);
+                    var tokens = Path.GetFileName(entry).Split('.');
+                    var fileName = Path.Combine(localDir, entry);
                     if (tokens != null && tokens.Length > 1) {
                         var firstPart = tokens[0];
                         // Takes the text after the last "fid_" and strips underscores: "fid_42_"
