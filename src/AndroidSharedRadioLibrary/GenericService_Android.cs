@@ -164,9 +164,9 @@ namespace AndroidSharedRadioLibrary {
         public static Tracker getTracker() {
 
             if (tracker == null) {
-                GoogleAnalytics m_ga = GoogleAnalytics.GetInstance(Xamarin.Forms.Forms.Context);
-                m_ga.Logger.LogLevel = Android.Gms.Analytics.LogLevel.Verbose;
-                tracker = m_ga.NewTracker(RadioApp.Forms.Portable.RadioApp.CurrentAppInfo.GATrackingId);
+                GoogleAnalytics ga = GoogleAnalytics.GetInstance(Xamarin.Forms.Forms.Context);
+                ga.Logger.LogLevel = Android.Gms.Analytics.LogLevel.Verbose;
+                tracker = ga.NewTracker(RadioApp.Forms.Portable.RadioApp.CurrentAppInfo.GATrackingId);
                 tracker.EnableExceptionReporting(true);
             }
             return tracker;
@@ -195,8 +195,8 @@ namespace AndroidSharedRadioLibrary {
             SQLite.SQLiteAsyncConnection conn = null;
 
             var fileName = "App_DB.db3";
-            var appName = GetPersonalFolder(AppInfo.AppName);
-            var path = System.IO.Path.Combine(appName, fileName);
+            var appFolder = GetPersonalFolder(AppInfo.AppName);
+            var path = System.IO.Path.Combine(appFolder, fileName);
             try {
                 conn = new SQLite.SQLiteAsyncConnection(path, true);
 
