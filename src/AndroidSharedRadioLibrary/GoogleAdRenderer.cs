@@ -82,7 +82,6 @@ namespace AndroidSharedRadioLibrary {
 
           
             base.OnElementChanged(e);
-            var d = e.NewElement;
 
             // Ensures the touch handler is attached only once per renderer, even when the element
             // changes.

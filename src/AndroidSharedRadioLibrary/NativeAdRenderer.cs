@@ -35,10 +35,10 @@ namespace AndroidSharedRadioLibrary {
 
         private class NativeListener : AdListener {
 
-            NativeExpressAdView inter;
+            NativeExpressAdView adView;
             public NativeListener(NativeExpressAdView ad) {
 
-                inter = ad;
+                adView = ad;
                
 
             }
