@@ -1,4 +1,3 @@
-using SharedRadioLibrary;
 using SharedRadioLibrary.Droid;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
@@ -8,9 +7,6 @@ using Xamarin.Forms.Platform.Android;
 namespace SharedRadioLibrary.Droid
 {
 	using Android.Content;
-	using Xamarin.Forms;
-	using Xamarin.Forms.Platform.Android;
-    using Android.OS;
 
 
 
