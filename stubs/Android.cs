@@ -122,8 +122,14 @@ namespace Android.OS
         public static class VERSION
         {
             // The stand-in device's API level; the host may set another.
-            public static int SdkInt = 23;
+            public static BuildVersionCodes SdkInt = BuildVersionCodes.M;
         }
+    }
+
+    public enum BuildVersionCodes
+    {
+        HoneycombMr2 = 13,
+        M = 23
     }
 
     public class Bundle

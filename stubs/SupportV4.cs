@@ -8,6 +8,8 @@ namespace Android.Support.V4.App
 {
     public class NotificationCompat
     {
+        public const int VisibilityPublic = 1;
+
         public class Builder
         {
             readonly Notification notification = new Notification();

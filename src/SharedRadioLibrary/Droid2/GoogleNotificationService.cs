@@ -6,7 +6,6 @@ using WindowsAzure.Messaging;
 using Android.Support.V4.App;
 using System.Collections.Generic;
 using System.Text;
-using SharedRadioLibrary.Droid;
 
 namespace SharedRadioLibrary.Droid2 {
     [Service]
@@ -78,7 +77,7 @@ namespace SharedRadioLibrary.Droid2 {
             string messageText = intent?.Extras?.GetString("message");
             if (!string.IsNullOrEmpty(messageText)) {
                 // Notifications are shown only on SDK levels above 13.
-                if ((int)Android.OS.Build.VERSION.SdkInt > 13) {
+                if (Android.OS.Build.VERSION.SdkInt > Android.OS.BuildVersionCodes.HoneycombMr2) {
                     createNotification(RadioApp.Forms.Portable.AppInfo.AppName, messageText);
                 }
             }
@@ -101,7 +100,7 @@ namespace SharedRadioLibrary.Droid2 {
                     .SetShowWhen(true)
                     .SetContentIntent(pendingIntent)
                     .SetOngoing(false)
-                    .SetVisibility(1)
+                    .SetVisibility(NotificationCompat.VisibilityPublic)
                     .Build();
 
                     var notificationManager = NotificationManagerCompat.From(Xamarin.Forms.Forms.Context);
